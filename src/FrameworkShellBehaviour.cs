@@ -97,7 +97,7 @@ namespace FrameworkShell
             VLPrefabDataMgr tempData = VLPrefabDataMgr.ReadTemplateFile(configPath);
             // Seeds the persistent copy on the first mobile run, so later runs read the writable
             // file.
-            if (tempData != null && !File.Exists(tState))
+            if (tempData != null && tState != null && !File.Exists(tState))
             {
                 tempData.WriteFile(tState, null);
             }

@@ -1,0 +1,15 @@
+// The start: does the Unity player's part (platform, paths, building scene "Main", sending the
+// engine's messages).
+using System.IO;
+using FrameworkShell;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+Application.platform = RuntimePlatform.WindowsPlayer;
+Application.dataPath = Path.GetFullPath("Assets");
+SceneManager.sceneLoaded += scene =>
+{
+    if (scene == "Main")
+        new FrameworkShellBehaviour().SendMessage("Awake");
+};
+new FrameworkSplahBehaviour().SendMessage("Update");
