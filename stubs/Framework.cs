@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using AssemblyManager;
+using FrameworkShell;
 using Newtonsoft.Json;
 using Tomato.Modularity;
 using UnityEngine;
@@ -25,16 +26,21 @@ namespace AssemblyManager
                 filterTypes.Add(type);
         }
 
+        // Assemblies named in the ignore list are neither kept nor, from a folder, loaded.
         public void AddAssembly(List<Assembly> list)
         {
-            assemblies.AddRange(list.Where(a => !assemblies.Contains(a)));
+            var ignoreList = FrameworkAssemblyUtil.GetIgnoreList();
+            assemblies.AddRange(list.Where(a => !assemblies.Contains(a) && !ignoreList.Contains(a.GetName().Name)));
         }
 
         public void AddAssembly(string folder)
         {
             if (!Directory.Exists(folder))
                 return;
-            AddAssembly(Directory.GetFiles(folder, "*.dll").Select(Assembly.LoadFrom).ToList());
+            var ignoreList = FrameworkAssemblyUtil.GetIgnoreList();
+            AddAssembly(Directory.GetFiles(folder, "*.dll")
+                .Where(dll => !ignoreList.Contains(Path.GetFileNameWithoutExtension(dll)))
+                .Select(Assembly.LoadFrom).ToList());
         }
 
         // The concrete types of the kept assemblies that implement filterType, once it is a filter type.

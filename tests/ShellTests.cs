@@ -101,4 +101,51 @@ public class ShellTests
     {
         Assert.Empty(Start(RuntimePlatform.WindowsPlayer, TempDir()));
     }
+
+    [Fact]
+    public void PluginFolder_IsScannedOnPlayersOnly_WithoutIgnoredAssemblies()
+    {
+        string dataPath = TempDir(), persistent = TempDir(), id = Guid.NewGuid().ToString("N");
+        string kept = "Kept" + id, ignored = "Ignored" + id, android = "Android" + id, config = dataPath + "/StreamingAssets/";
+        Plugin(dataPath + "/Managed/Plugins", kept);
+        Plugin(dataPath + "/Managed/Plugins", ignored);
+        Plugin(persistent + "/Plugins", android);
+        Directory.CreateDirectory(config + "AssemblyMgr");
+        File.WriteAllText(config + "AssemblyMgr/IgnoreConfig.json", "{ \"ignoreList\": [\"" + ignored + "\"] }");
+        Directory.CreateDirectory(config + "3DFramework/Config");
+        File.Copy(ShippedAssets + "/StreamingAssets/3DFramework/Config/Launcher.config", config + "3DFramework/Config/Launcher.config");
+
+        Start(RuntimePlatform.WindowsEditor, dataPath);
+        Assert.DoesNotContain(kept, ModuleNames());
+
+        Start(RuntimePlatform.WindowsPlayer, dataPath);
+        Assert.Contains(kept, ModuleNames());
+        Assert.Contains(kept, MenuNames());
+        Assert.DoesNotContain(ignored, ModuleNames());
+        Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == ignored);
+
+        Start(RuntimePlatform.Android, dataPath, persistent);
+        Assert.Contains(android, MenuNames());
+    }
+
+    [Fact]
+    public void GetIgnoreList_ReadsWindowsAndAndroid_ElseGivesEmptyList()
+    {
+        Application.dataPath = TempDir();
+        string file = Application.streamingAssetsPath + "/AssemblyMgr/IgnoreConfig.json";
+        Application.platform = RuntimePlatform.WindowsPlayer;
+        Assert.Empty(FrameworkAssemblyUtil.GetIgnoreList());
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        foreach (string json in new[] { "", "{ not json", "{ \"other\": 1 }" })
+        {
+            File.WriteAllText(file, json);
+            Assert.Empty(FrameworkAssemblyUtil.GetIgnoreList());
+        }
+        File.WriteAllText(file, "{ \"ignoreList\": [\"A\"] }");
+        Assert.Equal(new[] { "A" }, FrameworkAssemblyUtil.GetIgnoreList());
+        Application.platform = RuntimePlatform.Android;
+        Assert.Equal(new[] { "A" }, FrameworkAssemblyUtil.GetIgnoreList());
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Assert.Empty(FrameworkAssemblyUtil.GetIgnoreList());
+    }
 }
