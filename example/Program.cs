@@ -1,6 +1,7 @@
 // The start: does the Unity player's part (platform, paths, building scene "Main", sending the
-// engine's messages).
+// engine's messages), then imports each plugin DLL given as an argument.
 using System.IO;
+using DynamicDepend;
 using FrameworkShell;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,3 +14,5 @@ SceneManager.sceneLoaded += scene =>
         new FrameworkShellBehaviour().SendMessage("Awake");
 };
 new FrameworkSplahBehaviour().SendMessage("Update");
+foreach (var dll in args)
+    PluginImportUtil.Import(Path.GetFullPath(dll));

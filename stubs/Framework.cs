@@ -157,6 +157,12 @@ namespace DynamicDepend
     public static class PluginImportUtil
     {
         public static Action AfterImportAction;
+
+        public static void Import(string dllPath)
+        {
+            AssemblyMgr.Instance.AddAssembly(new List<Assembly> { Assembly.LoadFrom(dllPath) });
+            AfterImportAction?.Invoke();
+        }
     }
 }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using DynamicDepend;
 using FrameworkCore;
 using FrameworkShell;
 using FrameworkUI;
@@ -147,5 +148,14 @@ public class ShellTests
         Assert.Equal(new[] { "A" }, FrameworkAssemblyUtil.GetIgnoreList());
         Application.platform = RuntimePlatform.IPhonePlayer;
         Assert.Empty(FrameworkAssemblyUtil.GetIgnoreList());
+    }
+
+    [Fact]
+    public void ImportedPlugin_ReachesMenus()
+    {
+        Start(RuntimePlatform.WindowsPlayer, TempDir());
+        string name = "Imported" + Guid.NewGuid().ToString("N");
+        PluginImportUtil.Import(Plugin(TempDir(), name));
+        Assert.Contains(name, MenuNames());
     }
 }
