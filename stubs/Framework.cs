@@ -27,21 +27,20 @@ namespace AssemblyManager
         }
 
         // Assemblies named in the ignore list are neither kept nor, from a folder, loaded.
-        public void AddAssembly(List<Assembly> list)
-        {
-            var ignoreList = FrameworkAssemblyUtil.GetIgnoreList();
-            assemblies.AddRange(list.Where(a => !assemblies.Contains(a) && !ignoreList.Contains(a.GetName().Name)));
-        }
+        public void AddAssembly(List<Assembly> list) => Add(list, FrameworkAssemblyUtil.GetIgnoreList());
 
         public void AddAssembly(string folder)
         {
             if (!Directory.Exists(folder))
                 return;
             var ignoreList = FrameworkAssemblyUtil.GetIgnoreList();
-            AddAssembly(Directory.GetFiles(folder, "*.dll")
+            Add(Directory.GetFiles(folder, "*.dll")
                 .Where(dll => !ignoreList.Contains(Path.GetFileNameWithoutExtension(dll)))
-                .Select(Assembly.LoadFrom).ToList());
+                .Select(Assembly.LoadFrom).ToList(), ignoreList);
         }
+
+        void Add(List<Assembly> list, List<string> ignoreList) =>
+            assemblies.AddRange(list.Where(a => !assemblies.Contains(a) && !ignoreList.Contains(a.GetName().Name)));
 
         // The concrete types of the kept assemblies that implement filterType, once it is a filter type.
         public List<Type> GetTypes(Type filterType)
