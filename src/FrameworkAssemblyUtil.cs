@@ -65,7 +65,7 @@ namespace FrameworkShell
             else if (Application.platform == RuntimePlatform.Android)
             {
                 //android需要使用WWW加载assets数据
-                WWW www = new WWW(filePath);
+                using WWW www = new WWW(filePath);
                 float loadTime = 5.0f;
                 float timer = Time.realtimeSinceStartup;
                 // Busy-waits on the main thread, blocking the frame, for at most 5 seconds of real

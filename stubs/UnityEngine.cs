@@ -58,11 +58,12 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         public readonly string text;
         public WWW(string url) { text = File.Exists(url) ? File.ReadAllText(url) : ""; }
         public bool isDone => true;
+        public void Dispose() { }
     }
 }
 
