@@ -80,14 +80,14 @@ namespace FrameworkShell
             ResTransferCompontent.Instance.Init(streamingPath, null);
 
             string configPath = null;
-            string tState = null;
-            // On mobile a copy in persistent data takes precedence; elsewhere tState stays null.
+            string persistentConfigPath = null;
+            // On mobile a copy in persistent data takes precedence; elsewhere persistentConfigPath stays null.
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                tState = Application.persistentDataPath + "/3DFramework/Config/Launcher.config";
-                if (File.Exists(tState))
+                persistentConfigPath = Application.persistentDataPath + "/3DFramework/Config/Launcher.config";
+                if (File.Exists(persistentConfigPath))
                 {
-                    configPath = tState;
+                    configPath = persistentConfigPath;
                 }
             }
             if (string.IsNullOrEmpty(configPath))
@@ -97,9 +97,9 @@ namespace FrameworkShell
             VLPrefabDataMgr tempData = VLPrefabDataMgr.ReadTemplateFile(configPath);
             // Seeds the persistent copy on the first mobile run, so later runs read the writable
             // file.
-            if (tempData != null && tState != null && !File.Exists(tState))
+            if (tempData != null && persistentConfigPath != null && !File.Exists(persistentConfigPath))
             {
-                tempData.WriteFile(tState, null);
+                tempData.WriteFile(persistentConfigPath, null);
             }
             FrameworkCoreSystem.Instance.CreateGameObject(tempData);
 
