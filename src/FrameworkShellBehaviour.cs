@@ -34,10 +34,9 @@ namespace FrameworkShell
             AssemblyMgr.Instance.AddFilterType(typeof(IModule));
 
             //加载时会执行Assembly.Load 此时会将DLL也加载
-            List<Assembly> reList = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
             // Registers every assembly already loaded, so modules in them are found before the
             // bootstrapper runs.
-            AssemblyMgr.Instance.AddAssembly(reList);
+            AssemblyMgr.Instance.AddAssembly(new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies()));
 
             //是否自动添加黑名单中的程序集
             //对于添加黑名单的程序集 插件管理器和程序集管理器都不会对其进行加载和管理
