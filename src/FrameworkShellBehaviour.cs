@@ -93,14 +93,14 @@ namespace FrameworkShell
             {
                 configPath = Application.streamingAssetsPath + "/3DFramework/Config/Launcher.config";
             }
-            VLPrefabDataMgr tempData = VLPrefabDataMgr.ReadTemplateFile(configPath);
+            VLPrefabDataMgr launcherData = VLPrefabDataMgr.ReadTemplateFile(configPath);
             // Seeds the persistent copy on the first mobile run, so later runs read the writable
             // file.
-            if (tempData != null && persistentConfigPath != null && !File.Exists(persistentConfigPath))
+            if (launcherData != null && persistentConfigPath != null && !File.Exists(persistentConfigPath))
             {
-                tempData.WriteFile(persistentConfigPath, null);
+                launcherData.WriteFile(persistentConfigPath, null);
             }
-            FrameworkCoreSystem.Instance.CreateGameObject(tempData);
+            FrameworkCoreSystem.Instance.CreateGameObject(launcherData);
 
             // Subscribed after startup so plugins imported later rebuild the menus.
             PluginImportUtil.AfterImportAction += RefreshMenu;
